@@ -8,12 +8,12 @@ using Xamarin.Essentials;
 
 namespace CurlDistance
 {
-   [XamlFilePath("AppShell.xaml")]
    public partial class AppShell : Shell
    {
        public AppShell()
        {
             InitializeComponent();
+            FlyoutHeaderTemplate = CreateHeaderTemplate();
             // Tabs must exist before the saved sheet is selected below.
             AddSheetPages();
 

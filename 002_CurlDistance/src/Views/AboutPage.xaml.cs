@@ -1,5 +1,4 @@
 using CurlDistance.ViewModels;
-using CurlDistance.Global;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

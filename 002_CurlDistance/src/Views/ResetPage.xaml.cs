@@ -202,11 +202,11 @@ namespace CurlDistance.Views
                             GlobalVariables.aSelectedPlayerID[nSheet, nTeam, nStone] = 0;
 
                             //LSD values
-                            GlobalVariables.aLSDValue[nSheet, nTeam, nStone, 0] = -1.0;
-                            GlobalVariables.aLSDValue[nSheet, nTeam, nStone, 1] = -1.0;
-                            GlobalVariables.aLSDValue[nSheet, nTeam, nStone, 2] = -1.0;
+                            GlobalVariables.aLSDValue[nSheet, nTeam, nStone, 0] = -1;
+                            GlobalVariables.aLSDValue[nSheet, nTeam, nStone, 1] = -1;
+                            GlobalVariables.aLSDValue[nSheet, nTeam, nStone, 2] = -1;
                         }
-                        GlobalVariables.aLSDTotalValue[nSheet, nTeam] = -1.0;
+                        GlobalVariables.aLSDTotalValue[nSheet, nTeam] = -1;
                     }
                 }
 

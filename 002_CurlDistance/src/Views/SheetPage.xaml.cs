@@ -168,6 +168,94 @@ namespace CurlDistance.Views
             }
         }
 
+		/// <summary>
+		/// Creates the stones and totals (LSDGrid) and the entry with its keypad (CalcGrid).
+		/// </summary>
+		private void CreateGrid()
+		{
+			double fontsize = Device.GetNamedSize(NamedSize.Large, typeof(Button)) * m_Fontsize;
+
+			LSDGrid = new Grid { Padding = new Thickness(4), ColumnSpacing = 4, RowSpacing = 4 };
+			for (int i = 0; i < 4; i++)
+				LSDGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+
+			m_lblRedLSD = new Label { Text = "", FontSize = fontsize, HorizontalTextAlignment = TextAlignment.Center };
+			m_lblYellowLSD = new Label { Text = "", FontSize = fontsize, HorizontalTextAlignment = TextAlignment.Center };
+			AddChild(LSDGrid, m_lblRedLSD, 0, 0, 1, 2);
+			AddChild(LSDGrid, m_lblYellowLSD, 0, 2, 1, 2);
+
+			m_lblRedCW = new Button { Text = "CW", FontSize = fontsize, TextColor = c_RedFont, BackgroundColor = c_Red };
+			m_lblRedCCW = new Button { Text = "CCW", FontSize = fontsize, TextColor = c_RedFont, BackgroundColor = c_Red };
+			m_lblYellowCW = new Button { Text = "CW", FontSize = fontsize, TextColor = c_YellowFont, BackgroundColor = c_Yellow };
+			m_lblYellowCCW = new Button { Text = "CCW", FontSize = fontsize, TextColor = c_YellowFont, BackgroundColor = c_Yellow };
+			m_lblRedCWValue = new Button { Text = "", FontSize = fontsize, TextColor = c_NormalFont, BackgroundColor = c_Normal };
+			m_lblRedCCWValue = new Button { Text = "", FontSize = fontsize, TextColor = c_NormalFont, BackgroundColor = c_Normal };
+			m_lblYellowCWValue = new Button { Text = "", FontSize = fontsize, TextColor = c_NormalFont, BackgroundColor = c_Normal };
+			m_lblYellowCCWValue = new Button { Text = "", FontSize = fontsize, TextColor = c_NormalFont, BackgroundColor = c_Normal };
+
+			m_lblRedCW.Clicked += OnLblClickedRedCW;
+			m_lblRedCWValue.Clicked += OnLblClickedRedCW;
+			m_lblRedCCW.Clicked += OnLblClickedRedCCW;
+			m_lblRedCCWValue.Clicked += OnLblClickedRedCCW;
+			m_lblYellowCW.Clicked += OnLblClickedYellowCW;
+			m_lblYellowCWValue.Clicked += OnLblClickedYellowCW;
+			m_lblYellowCCW.Clicked += OnLblClickedYellowCCW;
+			m_lblYellowCCWValue.Clicked += OnLblClickedYellowCCW;
+
+			AddChild(LSDGrid, m_lblRedCW, 1, 0);
+			AddChild(LSDGrid, m_lblRedCCW, 1, 1);
+			AddChild(LSDGrid, m_lblYellowCW, 1, 2);
+			AddChild(LSDGrid, m_lblYellowCCW, 1, 3);
+			AddChild(LSDGrid, m_lblRedCWValue, 2, 0);
+			AddChild(LSDGrid, m_lblRedCCWValue, 2, 1);
+			AddChild(LSDGrid, m_lblYellowCWValue, 2, 2);
+			AddChild(LSDGrid, m_lblYellowCCWValue, 2, 3);
+
+			CalcGrid = new Grid { Padding = new Thickness(4), ColumnSpacing = 4, RowSpacing = 4 };
+			for (int i = 0; i < 4; i++)
+				CalcGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+
+			m_LSDValue = new Label { Text = " ", FontSize = fontsize * 1.5, HorizontalTextAlignment = TextAlignment.End };
+			m_lblUnit = new Label { Text = "cm", FontSize = fontsize, VerticalTextAlignment = TextAlignment.Center };
+			m_lblDetail = new Label { Text = "", FontSize = fontsize * 0.7, HorizontalTextAlignment = TextAlignment.Center };
+			m_lblSpace = new Label { Text = " ", FontSize = fontsize * 0.5 };
+			AddChild(CalcGrid, m_LSDValue, 0, 0, 1, 3);
+			AddChild(CalcGrid, m_lblUnit, 0, 3);
+			AddChild(CalcGrid, m_lblDetail, 1, 0, 1, 4);
+
+			m_btnM1 = new Button { Text = "M1", FontSize = fontsize, TextColor = c_NormalFont };
+			m_btnM2 = new Button { Text = "+M2", FontSize = fontsize, TextColor = c_NormalFont };
+			m_btnM1.Clicked += OnSelectM1;
+			m_btnM2.Clicked += OnSelectM2;
+			AddChild(CalcGrid, m_btnM1, 2, 0);
+			AddChild(CalcGrid, m_btnM2, 2, 1);
+			AddChild(CalcGrid, m_lblSpace, 2, 2, 1, 2);
+
+			m_btnNum7 = CreateKey("7", OnSelectNum, 3, 0);
+			m_btnNum8 = CreateKey("8", OnSelectNum, 3, 1);
+			m_btnNum9 = CreateKey("9", OnSelectNum, 3, 2);
+			m_btnNumDel = CreateKey("<-X", OnSelectNum, 3, 3);
+			m_btnNum4 = CreateKey("4", OnSelectNum, 4, 0);
+			m_btnNum5 = CreateKey("5", OnSelectNum, 4, 1);
+			m_btnNum6 = CreateKey("6", OnSelectNum, 4, 2);
+			m_btnNumClear = CreateKey("Clear", OnDoClear, 4, 3);
+			m_btnNum1 = CreateKey("1", OnSelectNum, 5, 0);
+			m_btnNum2 = CreateKey("2", OnSelectNum, 5, 1);
+			m_btnNum3 = CreateKey("3", OnSelectNum, 5, 2);
+			m_btnNumOut = CreateKey("Out", OnOut, 5, 3);
+			m_btnNum0 = CreateKey("0", OnSelectNum, 6, 0);
+			m_btnNumPoint = CreateKey(".", OnSelectNum, 6, 1);
+			m_btnOK = CreateKey("OK", OnOK, 6, 2, 2);
+		}
+
+		private Button CreateKey(string text, EventHandler handler, int row, int column, int columnspan = 1)
+		{
+			Button key = new Button { Text = text, FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Button)) * m_Fontsize, TextColor = c_NormalFont, BackgroundColor = c_Normal };
+			key.Clicked += handler;
+			AddChild(CalcGrid, key, row, column, 1, columnspan);
+			return key;
+		}
+
 		public void AddChild(Grid grid, View view, int row, int column, int rowspan = 1, int columnspan = 1)
 		{
 			if (row < 0)
