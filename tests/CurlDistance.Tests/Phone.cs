@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using CurlDistance.Host;
 using Xamarin.Forms;
 using Xunit;
@@ -15,6 +17,11 @@ namespace CurlDistance.Tests
 	/// </summary>
 	public class Phone
 	{
+		// The app's static fields as a new process has them, taken before any start.
+		static readonly Dictionary<FieldInfo, object> s_Initial = typeof(GlobalVariables)
+			.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => !f.IsLiteral)
+			.ToDictionary(f => f, f => f.GetValue(null) is Array array ? array.Clone() : f.GetValue(null));
+
 		public App App { get; }
 		public Screen Screen { get; }
 		public string DeviceDir { get; }
@@ -23,15 +30,23 @@ namespace CurlDistance.Tests
 		{
 			DeviceDir = deviceDir;
 			Environment.SetEnvironmentVariable("CURLDISTANCE_DEVICE_DIR", deviceDir);
-			// A new process: the static fields start over and no service instance is kept.
-			typeof(GlobalVariables).TypeInitializer.Invoke(null, null);
-			var cache = typeof(DependencyService).GetField("DependencyImplementations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-			((System.Collections.IDictionary)cache.GetValue(null)).Clear();
+			Reset();
 			var loop = CurlDistance.Host.Phone.Init();
 			App = new App();
 			Screen = new Screen(loop);
 			App.SendStart();
 			Screen.Settle();
+		}
+
+		/// <summary>
+		/// As in a new process: the static fields start over and no service instance is kept.
+		/// </summary>
+		public static void Reset()
+		{
+			foreach (var field in s_Initial)
+				field.Key.SetValue(null, field.Value is Array array ? array.Clone() : field.Value);
+			var cache = typeof(DependencyService).GetField("DependencyImplementations", BindingFlags.NonPublic | BindingFlags.Static);
+			((System.Collections.IDictionary)cache.GetValue(null)).Clear();
 		}
 
 		/// <summary>
@@ -71,7 +86,7 @@ namespace CurlDistance.Tests
 		int Find(string text, int nth = 0)
 		{
 			var found = Screen.Controls.Select((c, i) => (c.Text.Trim(), i))
-				.Where(c => c.Item1 == "button \"" + text + "\"" || c.Item1 == "menu: " + text || c.Item1 == "toolbar: " + text
+				.Where(c => c.Item1 == "button \"" + text + "\"" || c.Item1.StartsWith("button \"" + text + "\" ") || c.Item1 == "menu: " + text || c.Item1 == "toolbar: " + text
 					|| c.Item1.StartsWith("tab: " + text) || c.Item1.StartsWith(text)).Select(c => c.i).ToList();
 			Assert.True(found.Count > nth, "no control " + text + " on " + Title + ":\n" + string.Join("\n", Lines));
 			return found[nth] + 1;
