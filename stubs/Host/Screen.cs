@@ -182,7 +182,7 @@ namespace CurlDistance.Host
 			Color colour = view.BackgroundColor;
 			if (colour == Color.Default || colour == Color.Transparent)
 				return "";
-			foreach (var key in new[] { "ButtonBackgroundColorLight", "ButtonBackgroundColorDark", "BackgroundColorLight", "BackgroundColorDark" })
+			foreach (var key in new[] { "ButtonBackgroundColorLight", "ButtonBackgroundColorDark", "ButtonBackgroundDisabledColorLight", "ButtonBackgroundDisabledColorDark", "BackgroundColorLight", "BackgroundColorDark" })
 				if (Application.Current.Resources.TryGetValue(key, out object plain) && colour == (Color)plain)
 					return "";
 			return " [" + Name(colour) + "]";
@@ -221,12 +221,12 @@ namespace CurlDistance.Host
 		/// </summary>
 		public string Execute(string line)
 		{
-			line = line.Trim();
 			if (Dialog != null)
-				return Answer(line);
-			if (line == "")
+				return Answer(line.Trim());
+			line = line.TrimStart();
+			if (line.Trim() == "")
 				return null;
-			if (line == "back")
+			if (line.Trim() == "back")
 			{
 				if (!(Shell?.SendBackButtonPressed() ?? false))
 					return "this is the first page";
@@ -236,7 +236,7 @@ namespace CurlDistance.Host
 			if (!int.TryParse(parts[0], out int number) || number < 1 || number > Controls.Count || Controls[number - 1].Target == null)
 				return "no control " + parts[0];
 			Control control = Controls[number - 1];
-			return parts.Length == 1 ? Tap(control) : Set(control, parts[1].Trim());
+			return parts.Length == 1 || parts[1] == "" ? Tap(control) : Set(control, parts[1]);
 		}
 
 		string Answer(string line)
@@ -291,8 +291,12 @@ namespace CurlDistance.Host
 			return null;
 		}
 
-		static string Set(Control control, string value)
+		/// <summary>
+		/// An entry takes the value as typed, spaces included; the others take it trimmed.
+		/// </summary>
+		static string Set(Control control, string typed)
 		{
+			string value = typed.Trim();
 			switch (control.Target)
 			{
 				case Switch toggle when toggle.IsEnabled:
@@ -308,7 +312,7 @@ namespace CurlDistance.Host
 					picker.SelectedIndex = index;
 					break;
 				case Entry entry:
-					entry.Text = value;
+					entry.Text = typed;
 					break;
 				case Image image when value == "swipe":
 					foreach (var swipe in image.GestureRecognizers.OfType<SwipeGestureRecognizer>())
