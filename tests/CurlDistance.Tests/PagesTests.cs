@@ -131,6 +131,7 @@ namespace CurlDistance.Tests
 			Assert.Contains("button \"24.3cm\" [Red]", phone.Lines);
 
 			phone.Tap("Settings").Set("switch", "on", 3).Tap("switch", 4).Back();
+			phone.Tap("Settings").Back();
 			phone.Tap("CCW").Keys("1", "2", "3", "OK");
 			Assert.Contains("button \"11.3cm\" [Red]", phone.Lines);
 

@@ -87,6 +87,13 @@ namespace CurlDistance.Tests
 			Assert.Equal("label \"199.6cm\"", Entry(phone));
 			phone.Tap("OK");
 			Assert.Equal("button \"199.6cm\" [Red]", Stone(phone, RedCW));
+
+			// A reading beyond the house is out too.
+			Select(phone, RedCCW);
+			phone.Keys("2", "0", "0", "0", "OK");
+			Assert.Contains("!! Value set to 199.6", phone.Render());
+			phone.Answer("1");
+			Assert.Equal("button \"199.6cm\" [Red]", Stone(phone, RedCCW));
 		}
 
 		[Fact]

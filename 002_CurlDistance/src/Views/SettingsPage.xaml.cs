@@ -98,7 +98,7 @@ namespace CurlDistance.Views
         private void SetRadiusValues()
         {
             string sValue;
-            int iSelectedItem = 0;
+            int iSelectedItem = -1;
 
             List<string> listRadius = new List<string>();
             
@@ -118,10 +118,10 @@ namespace CurlDistance.Views
                 ++iPos;
             }
 
-            // ItemsSource must be assigned before SelectedItem, because SelectedItem is looked up
-            // in that list.
+            // ItemsSource must be assigned before SelectedIndex, which indexes that list. A radius
+            // outside the list (0) leaves the picker without a selection, so that it is kept.
             m_PickerRadius.ItemsSource  = listRadius;
-            m_PickerRadius.SelectedItem = listRadius[iSelectedItem];
+            m_PickerRadius.SelectedIndex = iSelectedItem;
         }
 
         private void SetCorrectionValues()

@@ -815,7 +815,7 @@ namespace CurlDistance.Views
 				}
 				else if (aLSD[1] == -GlobalVariables.gsOut)
 				{
-					await DisplayAlert("Value set to 196.6", "The value shows that the stone is outside of the house."
+					await DisplayAlert("Value set to 199.6", "The value shows that the stone is outside of the house."
 						, "OK");
 					aLSD[1] = GlobalVariables.gsOut;
 				}
