@@ -62,7 +62,7 @@ namespace CurlDistance.Tests
 		[Fact]
 		public void ResetsRestoreTheDefaultSettingsAndCustomization()
 		{
-			var phone = Preferences();
+			var phone = Phone.OnSheets().Tap("Settings").Set("switch", "off").Tap("Preferences and Reset");
 			GlobalVariables.gsStoneRadius = 0;
 			GlobalVariables.gsNumberOfSheets = 8;
 			GlobalVariables.aSheetLetter[0] = "Nord";
@@ -70,6 +70,7 @@ namespace CurlDistance.Tests
 			phone.Tap("Reset settings").Answer("Yes");
 			Assert.Equal(142, GlobalVariables.gsStoneRadius);
 			Assert.Equal(6, GlobalVariables.gsNumberOfSheets);
+			Assert.Contains("label \"cm\"", phone.Lines);
 
 			phone.Tap("Preferences and Reset").Tap("Reset customization").Answer("Yes");
 			Assert.Equal("A", GlobalVariables.aSheetLetter[0]);

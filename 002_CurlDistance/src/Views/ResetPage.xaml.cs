@@ -450,6 +450,8 @@ namespace CurlDistance.Views
                 GlobalVariables.gsCurrentSheet = 0;
                 GlobalVariables.gsCurrent = 0;
                 GlobalVariables.gbUnitCM = true;
+                // The sheets and the settings read the unit from its preference.
+                Preferences.Set("UnitCM", GlobalVariables.gbUnitCM);
                 GlobalVariables.gsLSFESign = "1F600";
                 GlobalVariables.gbRememberCurrent = false;
                 // Dark is stored as an explicit user choice, not the system theme.
