@@ -312,7 +312,8 @@ namespace CurlDistance.Host
 					picker.SelectedIndex = index;
 					break;
 				case Entry entry:
-					entry.Text = typed;
+					// As the phone's keyboard, it takes no more than the entry's MaxLength.
+					entry.Text = typed.Length > entry.MaxLength ? typed.Substring(0, entry.MaxLength) : typed;
 					break;
 				case Image image when value == "swipe":
 					foreach (var swipe in image.GestureRecognizers.OfType<SwipeGestureRecognizer>())

@@ -23,14 +23,14 @@ namespace CurlDistance.Tests
 			Assert.Contains("button \"O\" [Yellow]", phone.Lines);
 			Assert.Contains("button \"Save\" (off)", phone.Lines);
 
-			phone.Set("entry", "Nord").Tap("button \"\" [Green]").Tap("button \"\" [White]", 1);
+			phone.Set("entry", "Nordwest").Tap("button \"\" [Green]").Tap("button \"\" [White]", 1);
 			Assert.Contains("button \"O\" [Green]", phone.Lines);
 			phone.Tap("Save");
 			Assert.Equal("Customizing sheets...", phone.Title);
-			Assert.Contains("row: label \"Nord\" | colour Green | colour White", phone.Lines);
+			Assert.Contains("row: label \"Nordwe\" | colour Green | colour White", phone.Lines);
 
-			phone.Tap("Customize").Tap("row: label \"Nord\"");
-			Assert.Contains("tab: Nord (selected)", phone.Lines);
+			phone.Tap("Customize").Tap("row: label \"Nordwe\"");
+			Assert.Contains("tab: Nordwe (selected)", phone.Lines);
 			Assert.Contains("button \"CW\" [Green]", phone.Lines);
 			Assert.Contains("button \"CCW\" [White]", phone.Lines);
 		}

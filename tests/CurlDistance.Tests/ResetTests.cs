@@ -79,6 +79,17 @@ namespace CurlDistance.Tests
 		}
 
 		[Fact]
+		public void SavedValuesLoadBackOnFirstUseOnly()
+		{
+			var phone = Preferences();
+			Assert.DoesNotContain("button \"Load saved values\"", phone.Lines);
+			phone.Back().Keys("1", "0", "0", "OK");
+			phone.Tap("Preferences and Reset").Tap("Reset values for all sheets").Answer("Yes").Tap("Reset settings").Answer("Yes");
+			phone.Tap("Preferences and Reset").Tap("Load saved values").Answer("Yes").Back();
+			Assert.Contains("button \"24.2cm\" [Red]", phone.Lines);
+		}
+
+		[Fact]
 		public void ThemeSwitchesSetAndStoreTheTheme()
 		{
 			var phone = Preferences();
