@@ -1,7 +1,6 @@
 // Stand-in for the phone's screen and the user's finger: lists what the current page shows as
 // numbered lines of text and carries out a tap or a typed value on one of them.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
