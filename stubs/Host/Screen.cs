@@ -187,7 +187,7 @@ namespace CurlDistance.Host
 			return " [" + Name(colour) + "]";
 		}
 
-		public static string Name(Color colour)
+		static string Name(Color colour)
 		{
 			var field = typeof(Color).GetFields(BindingFlags.Public | BindingFlags.Static)
 				.FirstOrDefault(f => f.FieldType == typeof(Color) && (Color)f.GetValue(null) == colour && f.Name != "Accent");
