@@ -17,7 +17,11 @@ namespace Xamarin.Essentials
 
 		public string FileName => Path.GetFileName(FullPath);
 
-		public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(FullPath));
+		/// <summary>
+		/// The file's bytes in memory, so that reading them ends at once on the main thread, as
+		/// the host's screen expects (a FileStream reads asynchronously on the thread pool).
+		/// </summary>
+		public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(new MemoryStream(File.ReadAllBytes(FullPath)));
 	}
 
 	public class FileResult : FileBase
