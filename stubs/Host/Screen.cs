@@ -274,15 +274,8 @@ namespace CurlDistance.Host
 						return "that switch is off";
 					toggle.IsToggled = !toggle.IsToggled;
 					break;
-				case View view when view.GestureRecognizers.Count > 0:
-					foreach (var gesture in view.GestureRecognizers)
-					{
-						if (gesture is TapGestureRecognizer tap)
-						{
-							tap.SendTapped(view);
-							break;
-						}
-					}
+				case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap:
+					tap.SendTapped(view);
 					break;
 				default:
 					return "nothing to tap there";

@@ -15,6 +15,18 @@ namespace CurlDistance.Tests
 			return lsd;
 		}
 
+		/// <summary>
+		/// Enters one reading for each stone: red CW, red CCW, yellow CW, yellow CCW.
+		/// </summary>
+		static void Stones(CuLSD lsd, params string[] readings)
+		{
+			for (int stone = 0; stone < 4; stone++)
+			{
+				lsd.SetSelectedLSD(stone / 2 + 1, stone % 2 + 1);
+				lsd.doOK(readings[stone]);
+			}
+		}
+
 		[Fact]
 		public void ReadingsBeyondTheHouseOrUnreadableCountAsOut()
 		{
@@ -58,20 +70,11 @@ namespace CurlDistance.Tests
 		public void EqualTotalsAreDecidedByTheBetterStone()
 		{
 			var lsd = Sheet();
-			lsd.doOK("100");
-			lsd.SetSelectedLSD(1, 2);
-			lsd.doOK("300");
-			lsd.SetSelectedLSD(2, 1);
-			lsd.doOK("200");
-			lsd.SetSelectedLSD(2, 2);
-			lsd.doOK("200");
+			Stones(lsd, "100", "300", "200", "200");
 			Assert.True(lsd.GetLSFE(1));
 			Assert.False(lsd.GetLSFE(2));
 
-			lsd.SetSelectedLSD(1, 1);
-			lsd.doOK("200");
-			lsd.SetSelectedLSD(1, 2);
-			lsd.doOK("200");
+			Stones(lsd, "200", "200", "200", "200");
 			Assert.False(lsd.GetLSFE(1));
 			Assert.False(lsd.GetLSFE(2));
 		}

@@ -123,7 +123,7 @@ namespace CurlDistance.Tests
 			Assert.Contains("label \"       Imperial: Enter distance in inches and use the '.' to add hundredths of an inch (e.g. 26.87'')\"", phone.Lines);
 			Assert.Contains("label \"     Radius of the stone: 5.59''\"", phone.Lines);
 			phone.Back();
-			Assert.Equal("label \"inch\"", phone.Lines[Index(phone, "label \"inch\"")]);
+			Assert.Contains("label \"inch\"", phone.Lines);
 			phone.Keys("1", "0", "OK");
 			Assert.Equal("button \"15.59''\" [Red]", Stone(phone, RedCW));
 		}
