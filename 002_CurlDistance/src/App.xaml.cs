@@ -108,11 +108,11 @@ namespace CurlDistance
             Preferences.Set("NumberOfSheets", GlobalVariables.gsNumberOfSheets);
             Preferences.Set("CurrentSheet", GlobalVariables.gsCurrentSheet);
             Preferences.Set("LSFESign", GlobalVariables.gsLSFESign);
-            // An unspecified theme removes the key instead of storing it. GetPref then falls back
-            // to Dark.
+            // An unspecified theme is stored by name, so GetPref leaves it to the system; only a
+            // missing key falls back to Dark.
             if (GlobalVariables.gsCurrentTheme == Xamarin.Forms.OSAppTheme.Unspecified.ToString()) 
             {
-                Preferences.Remove("UserAppTheme");
+                Preferences.Set("UserAppTheme", Xamarin.Forms.OSAppTheme.Unspecified.ToString());
             }
             else
             {

@@ -243,34 +243,35 @@ namespace CurlDistance
 
 
         /// <summary>
-        /// The stored value comes from gsCurrentTheme, not from e.RequestedTheme, so that global
-        /// must already hold the chosen theme.
+        /// The stored and applied theme come from gsCurrentTheme, not from e.RequestedTheme, so a
+        /// system switch leaves the device theme in place; that global must already hold the
+        /// chosen theme.
         /// </summary>
         private async void Current_RequestedThemeChanged(object sender, AppThemeChangedEventArgs e)
         {
             try
             {
-                if (e.RequestedTheme == OSAppTheme.Dark || e.RequestedTheme == OSAppTheme.Light)
+                if (GlobalVariables.gsCurrentTheme == OSAppTheme.Dark.ToString() || GlobalVariables.gsCurrentTheme == OSAppTheme.Light.ToString())
                 {
                     //Being explicit about the choice, keep the preference
                     Preferences.Set("UserAppTheme", GlobalVariables.gsCurrentTheme);
                 }
                 else
                 {
-                    //Must have selected default, remove 
-                    Preferences.Remove("UserAppTheme");
+                    //Must have selected default, store it by name
+                    Preferences.Set("UserAppTheme", OSAppTheme.Unspecified.ToString());
                 }
 
                 // Saved before the theme is applied so the choice persists even if applying it
                 // fails.
                 await Application.Current.SavePropertiesAsync();
 
-                if (e.RequestedTheme == OSAppTheme.Dark)
+                if (GlobalVariables.gsCurrentTheme == OSAppTheme.Dark.ToString())
                 {
                     //User explicitly chose Dark Mode
                     Application.Current.UserAppTheme = OSAppTheme.Dark;
                 }
-                else if (e.RequestedTheme == OSAppTheme.Light)
+                else if (GlobalVariables.gsCurrentTheme == OSAppTheme.Light.ToString())
                 {
                     //User explicitly chose Light Mode
                     Application.Current.UserAppTheme = OSAppTheme.Light;

@@ -96,9 +96,8 @@ namespace CurlDistance
 
         public void SetSelectedSheet(int sheet = 1)
         {
-            // Only sheets 1 to 9 are accepted, although the arrays hold 10, so sheet 10 cannot be
-            // selected here.
-            if (sheet > 0 && sheet < 10)
+            // Sheets 1 to 10 are accepted, as many as the arrays hold.
+            if (sheet > 0 && sheet <= 10)
             {
                 m_Sheet = sheet;
             }

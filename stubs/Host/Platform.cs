@@ -57,7 +57,7 @@ namespace CurlDistance.Host
 
 		public bool IsInvokeRequired => Thread.CurrentThread != m_Loop.Thread;
 
-		public OSAppTheme RequestedTheme => OSAppTheme.Light;
+		public OSAppTheme RequestedTheme => Phone.SystemTheme;
 
 		public string RuntimePlatform => Device.Android;
 
@@ -177,8 +177,23 @@ namespace CurlDistance.Host
 	/// </summary>
 	public static class Phone
 	{
+		/// <summary>
+		/// The phone's own light or dark mode; each start begins light.
+		/// </summary>
+		public static OSAppTheme SystemTheme { get; private set; }
+
+		/// <summary>
+		/// The user switches the phone's mode, and Android tells the app as the activity does.
+		/// </summary>
+		public static void SwitchSystemTheme(OSAppTheme theme)
+		{
+			SystemTheme = theme;
+			Application.Current.TriggerThemeChanged(new AppThemeChangedEventArgs(theme));
+		}
+
 		public static MainLoop Init()
 		{
+			SystemTheme = OSAppTheme.Light;
 			var loop = new MainLoop();
 			SynchronizationContext.SetSynchronizationContext(loop);
 			Device.PlatformServices = new PlatformServices(loop);

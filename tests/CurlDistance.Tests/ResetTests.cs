@@ -100,10 +100,21 @@ namespace CurlDistance.Tests
 			Assert.Equal(OSAppTheme.Light, Application.Current.UserAppTheme);
 			Assert.Equal("Light", Xamarin.Essentials.Preferences.Get("UserAppTheme", ""));
 
+			phone.Set("switch", "on", 1).Answer("1");
+
+			// The device theme: the dark switch mirrors the host's light system and stores nothing.
 			phone.Set("switch", "on", 0);
-			Assert.Equal(OSAppTheme.Light, Application.Current.UserAppTheme);
-			Assert.False(Xamarin.Essentials.Preferences.ContainsKey("UserAppTheme"));
+			Assert.Null(phone.Screen.Dialog);
+			Assert.Equal(OSAppTheme.Unspecified, Application.Current.UserAppTheme);
+			Assert.Equal("Unspecified", Xamarin.Essentials.Preferences.Get("UserAppTheme", ""));
 			Assert.Contains("switch off (off)", phone.Lines);
+
+			// A switch of the system's theme is followed, and so is the device theme at the next start.
+			CurlDistance.Host.Phone.SwitchSystemTheme(OSAppTheme.Dark);
+			phone.Screen.Settle();
+			Assert.Equal(OSAppTheme.Unspecified, Application.Current.UserAppTheme);
+			phone.Restart();
+			Assert.Equal(OSAppTheme.Unspecified, Application.Current.UserAppTheme);
 		}
 
 		[Fact]

@@ -26,6 +26,7 @@ namespace CurlDistance.ViewModels
             Sheets = new ObservableCollection<Sheet>();
             ItemTapped = new Command<Sheet>(OnItemSelected);
             CustomizeCommand = new Command(OnCustomize);
+            LoadItemsCommand = new Command(ExecuteLoadItemsCommand);
             ExecuteLoadItemsCommand();
         }
 

@@ -101,18 +101,19 @@ namespace CurlDistance.Views
             if (e.Value) //yesss. default system supported colous
             {   //clear configs
                 GlobalVariables.gsCurrentTheme = OSAppTheme.Unspecified.ToString();
-                // Removing the key lets the next start fall back to the system theme.
-                Preferences.Remove("UserAppTheme");
+                // Stored by name, so that the next start leaves the theme to the system.
+                Preferences.Set("UserAppTheme", GlobalVariables.gsCurrentTheme);
                 await Application.Current.SavePropertiesAsync();
-                m_Theme.IsEnabled = false;
-                m_Theme.IsToggled = (Xamarin.Forms.Application.Current.RequestedTheme == OSAppTheme.Dark ? true : false);
                 try
                 {
                     // Errors from setting the theme are ignored, so the stored preference is still
                     // changed even if the look is not.
-                    Xamarin.Forms.Application.Current.UserAppTheme = Xamarin.Forms.Application.Current.RequestedTheme;
+                    Xamarin.Forms.Application.Current.UserAppTheme = OSAppTheme.Unspecified;
                 }
                 catch (Exception dummyX) {; }
+                // Mirrors the OS theme, which RequestedTheme reports once UserAppTheme is unset.
+                m_Theme.IsEnabled = false;
+                m_Theme.IsToggled = (Xamarin.Forms.Application.Current.RequestedTheme == OSAppTheme.Dark ? true : false);
             }
             else
             {   //set based on current selection
@@ -127,6 +128,9 @@ namespace CurlDistance.Views
 
         private async void Theme_OnChanged(object sender, ToggledEventArgs e)
         {
+            // In system mode the switch only mirrors the OS theme, so its changes store nothing.
+            if (m_ThemeDefault.IsToggled)
+                return;
             OSAppTheme whichTheme = Xamarin.Forms.Application.Current.UserAppTheme;
             if (e.Value)  //BLACK
                 whichTheme = OSAppTheme.Dark;

@@ -190,6 +190,9 @@ namespace CurlDistance.Views
                 m_PickerRadius.TitleColor = Color.Gray;
                 m_PickerCorrectionCM.TitleColor = Color.Gray;
                 m_PickerCorrectionMM.TitleColor = Color.Gray;
+                m_PickerRadius.TextColor = Color.Gray;
+                m_PickerCorrectionCM.TextColor = Color.Gray;
+                m_PickerCorrectionMM.TextColor = Color.Gray;
             }
         }
 

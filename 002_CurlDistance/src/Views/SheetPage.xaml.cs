@@ -121,7 +121,7 @@ namespace CurlDistance.Views
 					sheetletter = char.ConvertFromUtf32(m_SheetIndex + GlobalVariables.gsFirstLetter + 64 - 1);
 				}
 				if (Device.RuntimePlatform == Device.iOS)
-					IconImageSource = ("Sheet" + m_SheetLetter + ".png");
+					IconImageSource = ("Sheet" + sheetletter + ".png");
 
             }
 			m_SheetLetter = sheetletter;
