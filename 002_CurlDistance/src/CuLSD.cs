@@ -178,8 +178,7 @@ namespace CurlDistance
                         {
                             // int.Parse is checked first so a value above short.MaxValue is mapped
                             // to gsOut instead of overflowing in short.Parse. An int-sized
-                            // overflow itself is an OverflowException, which the FormatException
-                            // handler does not catch.
+                            // overflow is mapped to gsOut in its own handler.
                             if (int.Parse(lsdValue) < 32767)
                             {
                                 returnLSD[1] = short.Parse(lsdValue);
@@ -188,6 +187,10 @@ namespace CurlDistance
                             {
                                 returnLSD[1] = GlobalVariables.gsOut;
                             }
+                        }
+                        catch (OverflowException)
+                        {
+                            returnLSD[1] = GlobalVariables.gsOut;
                         }
                         catch (FormatException)
                         {
@@ -225,6 +228,10 @@ namespace CurlDistance
                             {
                                 returnLSD[2] = GlobalVariables.gsOut;
                             }
+                        }
+                        catch (OverflowException)
+                        {
+                            returnLSD[2] = GlobalVariables.gsOut;
                         }
                         catch (FormatException)
                         {
@@ -352,6 +359,12 @@ namespace CurlDistance
                             m_LSD = "199.6";
                         }
                     }
+                    catch (OverflowException)
+                    {
+                        returnLSD[0] = GlobalVariables.gsOut;
+                        returnLSD[1] = -GlobalVariables.gsOut;
+                        m_LSD = "199.6";
+                    }
                     catch (FormatException)
                     {
                         returnLSD[0] = GlobalVariables.gsOut;
@@ -385,8 +398,8 @@ namespace CurlDistance
 
         /// <summary>
         /// Converts inches to whole millimetres. For example, "2.5" gives 2*25.4 + 5/10*25.4 =
-        /// 63.5, formatted as "64". Unparseable parts leave 0 or the whole-inch part, and a result
-        /// of "0" is then read as 0.
+        /// 63.5, formatted as "64". An unreadable or too long number is handed back unread, so
+        /// that doOK treats it as it treats one in centimetres.
         /// </summary>
         private string Convert2mm(string lsd)
         {
@@ -398,8 +411,13 @@ namespace CurlDistance
                 lsd = lsd + "0";
             }
 
-            // More than two parts, such as "1.2.3", still use only the first two. A leading '.'
-            // makes values[0] empty, so the parse fails and the result is 0.
+            // a fraction without the whole inch, as doOK takes tenths of a centimetre
+            if (lsd.StartsWith("."))
+            {
+                lsd = "0" + lsd;
+            }
+
+            // More than two parts, such as "1.2.3", still use only the first two.
             string[] values = lsd.Split('.');
             if (values.Length >= 2 && !String.IsNullOrEmpty(values[1]))
             {
@@ -409,9 +427,9 @@ namespace CurlDistance
                     fraction = int.Parse(values[1]);
                     convert = convert + ((fraction / Math.Pow(10, values[1].Length) * 25.4));
                 }
-                catch (FormatException)
+                catch (Exception)
                 {
-                    fraction = 0.0;
+                    return lsd;
                 }
             }
             if (values.Length == 1)
@@ -421,9 +439,9 @@ namespace CurlDistance
                 {
                     convert = int.Parse(convertFrom) * 25.4;
                 }
-                catch (FormatException)
+                catch (Exception)
                 {
-
+                    return lsd;
                 }
             }
             return String.Format("{0:0}", convert);

@@ -34,6 +34,7 @@ namespace CurlDistance.Tests
 			Assert.Equal(new[] { 1996, -1996, -1 }, lsd.doOK("1830mm"));
 			Assert.Equal(new[] { 1829 + 142, 1829, -1 }, lsd.doOK("1829mm"));
 			Assert.Equal(new[] { 1996, -1996, -1 }, lsd.doOK("40000"));
+			Assert.Equal(new[] { 1996, -1996, -1 }, lsd.doOK("99999999999"));
 			Assert.Equal(new[] { 1996, -1996, -1 }, lsd.doOK("1..2"));
 		}
 

@@ -126,6 +126,11 @@ namespace CurlDistance.Tests
 			Assert.Contains("label \"inch\"", phone.Lines);
 			phone.Keys("1", "0", "OK");
 			Assert.Equal("button \"15.59''\" [Red]", Stone(phone, RedCW));
+
+			// A fraction of an inch without the whole inch.
+			Select(phone, RedCCW);
+			phone.Keys(".", "5", "OK");
+			Assert.Equal("button \"6.10''\" [Red]", Stone(phone, RedCCW));
 		}
 	}
 }
