@@ -32,7 +32,7 @@ namespace CurlDistance
                 // Every slot starts empty. -1 marks a distance or total not yet measured, and 0
                 // marks no selected player. GetPref replaces only the slots that have a stored
                 // key.
-                for (int i = 0; i < 10; i++)
+                for (int i = 0; i < GlobalVariables.MAXSHEET; i++)
                 {
                     for (int j = 0; j < 2; j++)
                     {
@@ -123,7 +123,7 @@ namespace CurlDistance
             string sKeySheet = "";
             // The loop bounds 10 sheets, 2 teams and 2 slots must match the array sizes in
             // GlobalVariables and the loops in GetPref.
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < GlobalVariables.MAXSHEET; i++)
             {
                 sKeySheet = string.Format(".S{0}", i);
                 for (int j = 0; j < 2; j++)
@@ -211,15 +211,15 @@ namespace CurlDistance
                     GlobalVariables.gsLSFESign = Preferences.Get("LSFESign", "1F600");
                 }
                 // Capped because the sheet arrays hold only 10 entries.
-                if (GlobalVariables.gsNumberOfSheets > 10)
+                if (GlobalVariables.gsNumberOfSheets > GlobalVariables.MAXSHEET)
                 {
-                    GlobalVariables.gsNumberOfSheets = 10;
+                    GlobalVariables.gsNumberOfSheets = GlobalVariables.MAXSHEET;
                 }
 
                 string sKey = "";
                 string sKeySouse = "";
                 string sKeySheet = "";
-                for (int i = 0; i < 10; i++)
+                for (int i = 0; i < GlobalVariables.MAXSHEET; i++)
                 {
                     sKeySheet = string.Format(".S{0}", i);
                     for (int j = 0; j < 2; j++)

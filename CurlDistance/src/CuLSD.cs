@@ -11,12 +11,12 @@ namespace CurlDistance
         /// </summary>
         public int m_Turn;
         public bool m_NumBlockUsed;
-        public string[,] aTeams = new string[10, 2];
-        public int[,] aTeamID = new int[10, 2];
-        public int[] aEventID = new int[10];
-        public int[] aSessionID = new int[10];
-        public int[] aGameID = new int[10];
-        public bool[] aGameReady = new bool[10];
+        public string[,] aTeams = new string[GlobalVariables.MAXSHEET, 2];
+        public int[,] aTeamID = new int[GlobalVariables.MAXSHEET, 2];
+        public int[] aEventID = new int[GlobalVariables.MAXSHEET];
+        public int[] aSessionID = new int[GlobalVariables.MAXSHEET];
+        public int[] aGameID = new int[GlobalVariables.MAXSHEET];
+        public bool[] aGameReady = new bool[GlobalVariables.MAXSHEET];
 
         public int m_Sheet = 1;
         public int m_Team = 1;
@@ -29,7 +29,7 @@ namespace CurlDistance
 
         public CuLSD()
         {
-            for (int iSheet = 0; iSheet < 10; iSheet++)
+            for (int iSheet = 0; iSheet < GlobalVariables.MAXSHEET; iSheet++)
             {
                 aTeams[iSheet, 0] = "";
                 aTeams[iSheet, 1] = "";
@@ -53,7 +53,7 @@ namespace CurlDistance
         {
             int[] retLSD = { -1, -1, -1 };
             int startSheet = 0;
-            int endSheet = 10;
+            int endSheet = GlobalVariables.MAXSHEET;
             if (!doAll)
             {
                 // Clears only the current sheet; with doAll, all 10 sheets are reset to -1 and
@@ -97,7 +97,7 @@ namespace CurlDistance
         public void SetSelectedSheet(int sheet = 1)
         {
             // Sheets 1 to 10 are accepted, as many as the arrays hold.
-            if (sheet > 0 && sheet <= 10)
+            if (sheet > 0 && sheet <= GlobalVariables.MAXSHEET)
             {
                 m_Sheet = sheet;
             }

@@ -78,7 +78,7 @@ namespace CurlDistance.Models
         {
             // The range check limits SheetID to 1–10, so the global arrays need at least 10
             // sheets.
-            if (SheetID < 1 || SheetID > 10 || team < 1 || team > 2) return false;
+            if (SheetID < 1 || SheetID > GlobalVariables.MAXSHEET || team < 1 || team > 2) return false;
             if (GlobalVariables.aLSDTotalValue[SheetID-1, 0] < 0 || GlobalVariables.aLSDTotalValue[SheetID - 1, 1] < 0) return false;
             if (team == 1 && GlobalVariables.aLSDTotalValue[SheetID-1, 0] < GlobalVariables.aLSDTotalValue[SheetID - 1, 1]) return true;
             if (team == 2 && GlobalVariables.aLSDTotalValue[SheetID - 1, 0] > GlobalVariables.aLSDTotalValue[SheetID - 1, 1]) return true;
@@ -95,7 +95,7 @@ namespace CurlDistance.Models
         {
             string strRet = "";
             int nVal = 0;
-            if (SheetID < 1 || SheetID > 10 || team < 1 || team > 2) return "";
+            if (SheetID < 1 || SheetID > GlobalVariables.MAXSHEET || team < 1 || team > 2) return "";
             nVal = GlobalVariables.aLSDTotalValue[SheetID-1, team - 1];
             if (nVal < 0) return "";
             if (GlobalVariables.gbUnitCM)
@@ -115,7 +115,7 @@ namespace CurlDistance.Models
         {
             string strRet = "";
             int nVal = 0;
-            if (SheetID < 1 || SheetID > 10 || team < 1 || team > 2) return "";
+            if (SheetID < 1 || SheetID > GlobalVariables.MAXSHEET || team < 1 || team > 2) return "";
             // turn is 1-based and is not range-checked, so turn 0 or a value past the array size
             // throws.
             nVal = GlobalVariables.aLSDValue[SheetID - 1, team - 1, turn - 1, 0];

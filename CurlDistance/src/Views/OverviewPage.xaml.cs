@@ -202,7 +202,7 @@ namespace CurlDistance.Views
             // marks a value as not recorded.
             if (await DisplayAlert("Confirm clearing values", "The values of ALL sheets will be deleted (no undo). Is it Ok to continue?", "Yes", "No"))
             {
-                for (int s = 0; s < 10; s++)
+                for (int s = 0; s < GlobalVariables.MAXSHEET; s++)
                 {
                     for (int c = 0; c < 2; c++)
                     {

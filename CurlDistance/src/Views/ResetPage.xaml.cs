@@ -197,7 +197,7 @@ namespace CurlDistance.Views
             if (await DisplayAlert("Confirm clearing values", "The values of ALL sheets will be deleted (no undo). Is it Ok to continue?", "Yes", "No"))
             {
                 //clear global variables
-                for (int nSheet = 0; nSheet < 10; nSheet++)
+                for (int nSheet = 0; nSheet < GlobalVariables.MAXSHEET; nSheet++)
                 {
                     for (int nTeam = 0; nTeam < 2; nTeam++)
                     {
@@ -238,7 +238,7 @@ namespace CurlDistance.Views
                 // Keys are built as ".S{sheet}.T{team}.{stone}", for example "aLSDValue.S2.T1.0.2"
                 // for sheet 2, team 1, stone 0, value 2. Only keys that exist overwrite a global,
                 // so missing entries keep the current value.
-                for (int nSheet = 0; nSheet < 10; nSheet++)
+                for (int nSheet = 0; nSheet < GlobalVariables.MAXSHEET; nSheet++)
                 {
                     // The sheet-level suffix alone, for example ".S3", used for the sheet letter
                     // key.
@@ -323,7 +323,7 @@ namespace CurlDistance.Views
                         string outputPages = "";
                         // The order of letter, colour 0, colour 1 per sheet is what
                         // btnLoadConfig_Clicked expects. Change both together.
-                        for (int nSheet = 0; nSheet < 10; nSheet++)
+                        for (int nSheet = 0; nSheet < GlobalVariables.MAXSHEET; nSheet++)
                         {   //First the letter
                             outputPages += GlobalVariables.aSheetLetter[nSheet] + "\n";
                             //next the color of the hammer team from hex string
@@ -410,7 +410,7 @@ namespace CurlDistance.Views
                             // pass uses exactly three entries. The nIndex check is made only at
                             // the start of a pass, so a file cut off mid-sheet reads past the end
                             // of aData and drops into the catch below.
-                            for (int nPage = 0; ((nPage < 10) && (nIndex < aData.Count())); nPage++, nIndex++)
+                            for (int nPage = 0; ((nPage < GlobalVariables.MAXSHEET) && (nIndex < aData.Count())); nPage++, nIndex++)
                             {
                                 GlobalVariables.aSheetLetter[nPage] = aData[nIndex];
                                 nIndex++;
@@ -477,7 +477,7 @@ namespace CurlDistance.Views
         {
             if (await DisplayAlert("Reset Customization", "The customization for each sheet will be set to defaults. Is it Ok to continue?", "Yes", "No"))
             {
-                for (int nSheet = 0; nSheet < 10; nSheet++)
+                for (int nSheet = 0; nSheet < GlobalVariables.MAXSHEET; nSheet++)
                 {
                     //reset configuration
                     GlobalVariables.aSheetColors[nSheet, 0] = Color.Red;

@@ -51,7 +51,7 @@ namespace CurlDistance.Views
 			BindingContext = Item = new SheetViewModel ();
 
 			String letter = "";
-			if (sheet > 0 && sheet <= 10)
+			if (sheet > 0 && sheet <= GlobalVariables.MAXSHEET)
 				letter = GlobalVariables.aSheetLetter[sheet - 1];
 			Item.SheetID = sheet;
 			Item.LoadItem();
