@@ -179,7 +179,7 @@ namespace CurlDistance
                             // int.Parse is checked first so a value above short.MaxValue is mapped
                             // to gsOut instead of overflowing in short.Parse. An int-sized
                             // overflow is mapped to gsOut in its own handler.
-                            if (int.Parse(lsdValue) < 32767)
+                            if (int.Parse(lsdValue) < short.MaxValue)
                             {
                                 returnLSD[1] = short.Parse(lsdValue);
                             }
@@ -220,7 +220,7 @@ namespace CurlDistance
                         try
                         {
                             // short.maxvalue is 32767, therefore check against this to block overflow errors
-                            if (int.Parse(feValue) < 32767)
+                            if (int.Parse(feValue) < short.MaxValue)
                             {
                                 returnLSD[2] = short.Parse(feValue);
                             }
@@ -256,23 +256,23 @@ namespace CurlDistance
                     }
                     else
                     {
-                        double fb1 = 2;
+                        double quadA = 2;
                         // Solves for the stone centre from its distances to two measuring points
-                        // spaced by fDist, as a quadratic 2x^2 + fb2*x + fb4 = 0. fb5 takes the
-                        // larger root, and fb6 is the resulting distance from the centre, in
-                        // tenths of a millimetre.
-                        double fb2 = -((hDist * hDist - lDist * lDist) / fDist) + 2 * fDist;
-                        double fb3 = (hDist * hDist - lDist * lDist) / (2 * fDist);
-                        double fb4 = (fb3 * fb3) - (hDist * hDist) + (fDist * fDist);
-                        double fb5 = (-fb2 + Math.Sqrt(fb2 * fb2 - 4 * fb1 * fb4)) / (2 * fb1);
-                        double fb6 = Math.Sqrt(2 * fb5 * fb5 - ((hDist * hDist - lDist * lDist) / fDist * fb5) + fb3 * fb3);
+                        // spaced by fDist, as a quadratic 2x^2 + quadB*x + quadC = 0. root takes the
+                        // larger root, and centreDist is the resulting distance from the centre, in
+                        // millimetres.
+                        double quadB = -((hDist * hDist - lDist * lDist) / fDist) + 2 * fDist;
+                        double shift = (hDist * hDist - lDist * lDist) / (2 * fDist);
+                        double quadC = (shift * shift) - (hDist * hDist) + (fDist * fDist);
+                        double root = (-quadB + Math.Sqrt(quadB * quadB - 4 * quadA * quadC)) / (2 * quadA);
+                        double centreDist = Math.Sqrt(2 * root * root - ((hDist * hDist - lDist * lDist) / fDist * root) + shift * shift);
 
-                        returnLSD[0] = (int)fb6;
+                        returnLSD[0] = (int)centreDist;
                         if (returnLSD[0] > GlobalVariables.gsOut) returnLSD[0] = GlobalVariables.gsOut;
                         // A negative discriminant or negative radicand yields NaN from Math.Sqrt.
                         // The cast in that case gives an undefined int, so the NaN checks are
                         // needed as well as the sign check.
-                        if (returnLSD[0] < 0 || double.IsNaN(fb5) || double.IsNaN(fb6))
+                        if (returnLSD[0] < 0 || double.IsNaN(root) || double.IsNaN(centreDist))
                         {
                             //Math.Sqrt doesn't work with negitives so returns Not a Number(NaN)
                             returnLSD[0] = -2;
@@ -321,7 +321,7 @@ namespace CurlDistance
                     }
                     try
                     {
-                        if (int.Parse(LSD) < 32767)
+                        if (int.Parse(LSD) < short.MaxValue)
                         {
                             returnLSD[1] = short.Parse(LSD);
                             // A reading exactly equal to gsOut is out, but keeps a positive
@@ -475,8 +475,8 @@ namespace CurlDistance
                 }
                 else
                 {
-                    // Stored tenths of a millimetre become inches: lsd*10/254 equals lsd/10/25.4,
-                    // so 254 gives 1.00''.
+                    // Stored millimetres become inches: lsd*10/254 equals lsd/10/25.4,
+                    // so 254 gives 10.00''.
                     return String.Format("{0:0.00}''", (lsd * 10) / 254.0);
                 }
             }
@@ -506,13 +506,13 @@ namespace CurlDistance
             else if (GlobalVariables.aLSDTotalValue[m_Sheet - 1, 0] == GlobalVariables.aLSDTotalValue[m_Sheet - 1, 1])
             {
                 // if tie take lowest LSD
-                int t3 = Math.Min(GlobalVariables.aLSDValue[m_Sheet - 1, 0, 0, 0], GlobalVariables.aLSDValue[m_Sheet - 1, 0, 1, 0]);
-                int t4 = Math.Min(GlobalVariables.aLSDValue[m_Sheet - 1, 1, 0, 0], GlobalVariables.aLSDValue[m_Sheet - 1, 1, 1, 0]);
-                if (team == 1 && t3 < t4)
+                int lowest1 = Math.Min(GlobalVariables.aLSDValue[m_Sheet - 1, 0, 0, 0], GlobalVariables.aLSDValue[m_Sheet - 1, 0, 1, 0]);
+                int lowest2 = Math.Min(GlobalVariables.aLSDValue[m_Sheet - 1, 1, 0, 0], GlobalVariables.aLSDValue[m_Sheet - 1, 1, 1, 0]);
+                if (team == 1 && lowest1 < lowest2)
                 {
                     return true;
                 }
-                else if (team == 2 && t3 > t4)
+                else if (team == 2 && lowest1 > lowest2)
                 {
                     return true;
                 }
