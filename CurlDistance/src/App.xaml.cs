@@ -119,7 +119,7 @@ namespace CurlDistance
                 Preferences.Set("UserAppTheme", GlobalVariables.gsCurrentTheme);
             }
             string sKey = "";
-            string sKeySouse = "";
+            string sKeyTeam = "";
             string sKeySheet = "";
             // The loop bounds 10 sheets, 2 teams and 2 slots must match the array sizes in
             // GlobalVariables and the loops in GetPref.
@@ -128,10 +128,10 @@ namespace CurlDistance
                 sKeySheet = string.Format(".S{0}", i);
                 for (int j = 0; j < 2; j++)
                 {
-                    sKeySouse = string.Format(".S{0}.T{1}", i, j);
+                    sKeyTeam = string.Format(".S{0}.T{1}", i, j);
                     for (int k = 0; k < 2; k++)       // k = 0..1, save using numbers 0..1
                     {
-                        sKey = sKeySouse + string.Format(".{0}", k);
+                        sKey = sKeyTeam + string.Format(".{0}", k);
                         Preferences.Set("aLSDPlayer" + sKey, GlobalVariables.aSelectedPlayerID[i, j, k]);
                         Preferences.Set("aLSDValue" + sKey + ".0", GlobalVariables.aLSDValue[i, j, k, 0]);
                         Preferences.Set("aLSDValue" + sKey + ".1", GlobalVariables.aLSDValue[i, j, k, 1]);
@@ -217,17 +217,17 @@ namespace CurlDistance
                 }
 
                 string sKey = "";
-                string sKeySouse = "";
+                string sKeyTeam = "";
                 string sKeySheet = "";
                 for (int i = 0; i < GlobalVariables.MAXSHEET; i++)
                 {
                     sKeySheet = string.Format(".S{0}", i);
                     for (int j = 0; j < 2; j++)
                     {
-                        sKeySouse = string.Format(".S{0}.T{1}", i, j);
+                        sKeyTeam = string.Format(".S{0}.T{1}", i, j);
                         for (int k = 0; k < 2; k++)       // k = 0..1, save using numbers 0..1
                         {
-                            sKey = sKeySouse + string.Format(".{0}", k);
+                            sKey = sKeyTeam + string.Format(".{0}", k);
                             if (Preferences.ContainsKey("aLSDPlayer" + sKey))
                             {
                                 GlobalVariables.aSelectedPlayerID[i, j, k] = Preferences.Get("aLSDPlayer" + sKey, -1);

@@ -232,9 +232,9 @@ namespace CurlDistance.Views
             if (await DisplayAlert("Confirm to load values", "The values of ALL sheets will be loaded, overwritting current values (no undo). Is it Ok to continue?", "Yes", "No"))
             {
                 //clear global variables
-                string strPref = "";
-                string strPref2 = "";
-                string strPref3 = "";
+                string strPrefTeam = "";
+                string strPrefStone = "";
+                string strPrefSheet = "";
                 // Keys are built as ".S{sheet}.T{team}.{stone}", for example "aLSDValue.S2.T1.0.2"
                 // for sheet 2, team 1, stone 0, value 2. Only keys that exist overwrite a global,
                 // so missing entries keep the current value.
@@ -242,40 +242,40 @@ namespace CurlDistance.Views
                 {
                     // The sheet-level suffix alone, for example ".S3", used for the sheet letter
                     // key.
-                    strPref3 = string.Format(".S{0}", nSheet);
+                    strPrefSheet = string.Format(".S{0}", nSheet);
             
                     for (int nTeam = 0; nTeam < 2; nTeam++)
                     {
-                        strPref = string.Format(".S{0}.T{1}",nSheet, nTeam);
+                        strPrefTeam = string.Format(".S{0}.T{1}",nSheet, nTeam);
                         for (int nStone = 0; nStone < 2; nStone++)
                         {
-                            strPref2 = strPref + string.Format(".{0}",nStone);
+                            strPrefStone = strPrefTeam + string.Format(".{0}",nStone);
 
-                            if (Preferences.ContainsKey("aLSDPlayer" + strPref2))
-                                GlobalVariables.aSelectedPlayerID[nSheet, nTeam, nStone] = Preferences.Get("aLSDPlayer" + strPref2, -1);
+                            if (Preferences.ContainsKey("aLSDPlayer" + strPrefStone))
+                                GlobalVariables.aSelectedPlayerID[nSheet, nTeam, nStone] = Preferences.Get("aLSDPlayer" + strPrefStone, -1);
 
                             //LSD values
-                            if (Preferences.ContainsKey("aLSDValue" + strPref2 + ".0"))
-                                GlobalVariables.aLSDValue[nSheet, nTeam, nStone, 0] = Preferences.Get("aLSDValue" + strPref2 + ".0", -1);
-                            if (Preferences.ContainsKey("aLSDValue" + strPref2 + ".1"))
-                                GlobalVariables.aLSDValue[nSheet, nTeam, nStone, 1] = Preferences.Get("aLSDValue" + strPref2 + ".1", -1);
-                            if (Preferences.ContainsKey("aLSDValue" + strPref2 + ".2"))
-                                GlobalVariables.aLSDValue[nSheet, nTeam, nStone, 2] = Preferences.Get("aLSDValue" + strPref2 + ".2", -1);
+                            if (Preferences.ContainsKey("aLSDValue" + strPrefStone + ".0"))
+                                GlobalVariables.aLSDValue[nSheet, nTeam, nStone, 0] = Preferences.Get("aLSDValue" + strPrefStone + ".0", -1);
+                            if (Preferences.ContainsKey("aLSDValue" + strPrefStone + ".1"))
+                                GlobalVariables.aLSDValue[nSheet, nTeam, nStone, 1] = Preferences.Get("aLSDValue" + strPrefStone + ".1", -1);
+                            if (Preferences.ContainsKey("aLSDValue" + strPrefStone + ".2"))
+                                GlobalVariables.aLSDValue[nSheet, nTeam, nStone, 2] = Preferences.Get("aLSDValue" + strPrefStone + ".2", -1);
                         }
-                        if (Preferences.ContainsKey("aLSDTotal" + strPref2))
-                            GlobalVariables.aLSDTotalValue[nSheet, nTeam] = Preferences.Get("aLSDTotal" + strPref2, -1);
+                        if (Preferences.ContainsKey("aLSDTotal" + strPrefStone))
+                            GlobalVariables.aLSDTotalValue[nSheet, nTeam] = Preferences.Get("aLSDTotal" + strPrefStone, -1);
 
-                        if (Preferences.ContainsKey("aSheetColors" + strPref2))
+                        if (Preferences.ContainsKey("aSheetColors" + strPrefStone))
                         {
                             // The default is used only if the key vanishes between the check and
                             // the read: red for team 0, yellow for team 1.
-                            GlobalVariables.aSheetColors[nSheet, nTeam] = Color.FromHex(Preferences.Get("aSheetColors" + strPref2, (nTeam == 0) ? (Color.Red).ToHex() : (Color.Yellow).ToHex()));
+                            GlobalVariables.aSheetColors[nSheet, nTeam] = Color.FromHex(Preferences.Get("aSheetColors" + strPrefStone, (nTeam == 0) ? (Color.Red).ToHex() : (Color.Yellow).ToHex()));
                         }
                     }
 
                     //sheet letters
-                    if (Preferences.ContainsKey("aSheetLetter" + strPref3))
-                        GlobalVariables.aSheetLetter[nSheet] = Preferences.Get("aSheetLetter" + strPref3, string.Format("{0}", (char)(nSheet + 65)));
+                    if (Preferences.ContainsKey("aSheetLetter" + strPrefSheet))
+                        GlobalVariables.aSheetLetter[nSheet] = Preferences.Get("aSheetLetter" + strPrefSheet, string.Format("{0}", (char)(nSheet + 65)));
                 }
                 Sheets.Refresh();
 
