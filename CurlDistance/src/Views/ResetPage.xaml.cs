@@ -87,12 +87,12 @@ namespace CurlDistance.Views
             if (Device.RuntimePlatform == "iOS") 
             {
                 //trim spaces
-                lbl2.Text = this.lbl2.Text.TrimStart();
-                lbl2.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
-                lbl3.Text = this.lbl3.Text.TrimStart();
-                lbl3.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
-                lbl6.Text = this.lbl6.Text.TrimStart();
-                lbl6.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+                m_lblThemeDefault.Text = this.m_lblThemeDefault.Text.TrimStart();
+                m_lblThemeDefault.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+                m_lblTheme.Text = this.m_lblTheme.Text.TrimStart();
+                m_lblTheme.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+                m_lblLSFESign.Text = this.m_lblLSFESign.Text.TrimStart();
+                m_lblLSFESign.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
             }
         }
 

@@ -66,17 +66,17 @@ namespace CurlDistance.Views
             {
                 // The XAML labels use leading spaces for indentation. These are trimmed on iOS,
                 // where the text is also set to the Small size.
-                lbl1.Text = lbl1.Text.TrimStart();
-                lbl1.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+                m_lblUnitSwitch.Text = m_lblUnitSwitch.Text.TrimStart();
+                m_lblUnitSwitch.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
                 
-                lbl4.Text = lbl4.Text.TrimStart();
-                lbl4.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+                m_lblAutoOKSwitch.Text = m_lblAutoOKSwitch.Text.TrimStart();
+                m_lblAutoOKSwitch.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
 
-                lbl5.Text = lbl5.Text.TrimStart();
-                lbl5.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+                m_lblRemember.Text = m_lblRemember.Text.TrimStart();
+                m_lblRemember.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
 
-                lbl7.Text = lbl7.Text.TrimStart();
-                lbl7.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+                m_lblEnableSwitch.Text = m_lblEnableSwitch.Text.TrimStart();
+                m_lblEnableSwitch.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
 
                 m_lblCorrection.Text = m_lblCorrection.Text.TrimStart();
                 m_lblCorrection.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
