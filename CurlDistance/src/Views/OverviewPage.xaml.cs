@@ -147,7 +147,7 @@ namespace CurlDistance.Views
                 // falls back to the first sheet.
                 if (click.SheetID > 0)
                 {
-                    GlobalVariables.gsCurrentSheet = (int)click.SheetID - 1;
+                    GlobalVariables.gsCurrentSheet = click.SheetID - 1;
                 }
                 else
                 {

@@ -46,7 +46,7 @@ namespace CurlDistance.Views
                 // The slider holds sheets / 10, e.g. 6 sheets gives 0.6. Value is set before
                 // Minimum and Maximum, so it must already fit the slider's default 0..1 range; 10
                 // sheets gives 1.0, which still fits.
-                m_SliderNoSheets.Value   = ((double)GlobalVariables.gsNumberOfSheets / 10.0);
+                m_SliderNoSheets.Value   = (GlobalVariables.gsNumberOfSheets / 10.0);
                 // The bounds are slightly wider than the 0.4..1.0 clamp in the ValueChanged
                 // handler, so the ends of the track still snap to 4 and 10 sheets.
                 m_SliderNoSheets.Minimum = 0.35;
@@ -108,7 +108,7 @@ namespace CurlDistance.Views
             // picker index is radius - 130, e.g. 142 gives index 12.
             for (int i = 130; i < 147; ++i)
             {
-                sValue = $"{(((double)i) / 10.0):F1}cm";
+                sValue = $"{(i / 10.0):F1}cm";
                 listRadius.Add(sValue);
 
                 // highlight the current value
@@ -249,9 +249,9 @@ namespace CurlDistance.Views
             string sOffset = (Device.RuntimePlatform == Device.iOS) ? "" : "     ";
 
             if (m_UnitSwitch.IsToggled == true)
-                m_lblRadius.Text = $"{sOffset}Radius of the stone: {(((double)GlobalVariables.gsStoneRadius) / 10.0):F1}cm";
+                m_lblRadius.Text = $"{sOffset}Radius of the stone: {(GlobalVariables.gsStoneRadius / 10.0):F1}cm";
             else
-                m_lblRadius.Text = $"{sOffset}Radius of the stone: {(((double)GlobalVariables.gsStoneRadius) / 25.4):F2}''";
+                m_lblRadius.Text = $"{sOffset}Radius of the stone: {(GlobalVariables.gsStoneRadius / 25.4):F2}''";
         }
 
         private void SetCorrectionText()
@@ -259,9 +259,9 @@ namespace CurlDistance.Views
             string sOffset = (Device.RuntimePlatform == Device.iOS) ? "" : "     ";
 
             if (m_UnitSwitch.IsToggled == true)
-                m_lblCorrection.Text = $"{sOffset}Adjustment of Measuring Point (laser): {(((double)GlobalVariables.gsMeasureCorrection) / 10.0):F1}cm";
+                m_lblCorrection.Text = $"{sOffset}Adjustment of Measuring Point (laser): {(GlobalVariables.gsMeasureCorrection / 10.0):F1}cm";
             else
-                m_lblCorrection.Text = $"{sOffset}Adjustment of Measuring Point (laser): {(((double)GlobalVariables.gsMeasureCorrection) / 25.4):F2}''";
+                m_lblCorrection.Text = $"{sOffset}Adjustment of Measuring Point (laser): {(GlobalVariables.gsMeasureCorrection / 25.4):F2}''";
         }
 
         private void SetAutoOK(object sender, ToggledEventArgs e)
