@@ -62,11 +62,11 @@ namespace CurlDistance.Views
 			switch (Device.RuntimePlatform)
 			{
 				case Device.iOS:
-					Padding = new Thickness(0, Device.GetNamedSize(NamedSize.Large, typeof(Button)) + 0, 0, 0);
+					Padding = new Thickness(0, Device.GetNamedSize(NamedSize.Large, typeof(Button)), 0, 0);
 					m_Fontsize = 1; 
 					break;
 				case Device.Android:
-					Padding = new Thickness(0, Device.GetNamedSize(NamedSize.Large, typeof(Button)) + 0, 0, 0);
+					Padding = new Thickness(0, Device.GetNamedSize(NamedSize.Large, typeof(Button)), 0, 0);
 					m_Fontsize = 1;
 					break;
 				default:
@@ -86,8 +86,7 @@ namespace CurlDistance.Views
 			Content = scroll;
 
 			// simulate user selecting CW as default
-			EventArgs args = new EventArgs();
-			OnLblClickedRedCW(m_lblRedCWValue, args);
+			OnLblClickedRedCW(m_lblRedCWValue, EventArgs.Empty);
 			ShowMButtons();
 			// save list of values
 			Item.SaveItem();
@@ -291,9 +290,7 @@ namespace CurlDistance.Views
 				for (int i = 0; i < 2; i++)
 				{
 					p_KEY = p_QUAL + "." + i;
-					int value = GlobalVariables.aSelectedPlayerID[sheet, t, i];
-
-					Preferences.Set("aLSDPlayer" + p_KEY, value);
+					Preferences.Set("aLSDPlayer" + p_KEY, GlobalVariables.aSelectedPlayerID[sheet, t, i]);
 					Preferences.Set("aLSDValue" + p_KEY + ".0", GlobalVariables.aLSDValue[sheet, t, i, 0]);
 					Preferences.Set("aLSDValue" + p_KEY + ".1", GlobalVariables.aLSDValue[sheet, t, i, 1]);
 					Preferences.Set("aLSDValue" + p_KEY + ".2", GlobalVariables.aLSDValue[sheet, t, i, 2]);
@@ -313,8 +310,7 @@ namespace CurlDistance.Views
 			p_LSDM1 = aLSD[1];
 			p_LSDM2 = aLSD[2];
 			p_LSDTotal = aLSD[0];
-			EventArgs e = new EventArgs();
-			OnLblClickedRedCW(m_lblRedCWValue, e);
+			OnLblClickedRedCW(m_lblRedCWValue, EventArgs.Empty);
 			m_Measure2 = false;
 			m_bOverwriteWarning = false;
 			GlobalVariables.gsCurrent = 0;
