@@ -1,14 +1,13 @@
-using CurlDistance;
 using System;
 
 namespace CurlDistance
 {
+    /// <summary>
+    /// Class with functions to find the Logical Stone Distance from Front Edge (LSFE)
+    /// The center of a stone that is closest to the FRONT edge is determined
+    /// </summary>
     public class CuLSD
     {
-        /// <summary>
-        /// Class with functions to find the Logical Stone Distance from Front Edge (LSFE)
-        /// The center of a stone that is closest to the FRONT edge is determined
-        /// </summary>
         public int m_Turn;
         public bool m_NumBlockUsed;
         public string[,] aTeams = new string[GlobalVariables.MAXSHEET, 2];
